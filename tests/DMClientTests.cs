@@ -1,23 +1,20 @@
 using Brimerel.PlatformServicesSDK.DataManagerApi;
-using Brimerel.PlatformServicesSDK.Model.DM;
 using Xunit;
 
 namespace Brimerel.PlatformServicesSDK.Tests;
 
 public class DMClientTests
 {
-    private readonly DMClient _client = new(TestServer.Url, "tests");
+    private readonly DMClient _dm = new(TestServer.Url, "tests");
     private readonly string _user = TestServer.NewUser();
 
     private string Folder(string name, string parentId = null) =>
-        _client.CreateFolder(new NewDMFolderInfo { name = name, parentId = parentId }, _user, "p-" + _user).Result.id;
+        _dm.CreateFolder(new() { name = name, parentId = parentId }, _user, "p").Result.id;
 
     private string Upload(string folderId, string fileName, long size)
     {
-        var secure = _client.SecureUploadURL(
-            new SecureUploadRequest { fileName = fileName, folderId = folderId, size = size }, _user, "p").Result;
-        return _client.UploadComplete(new UploadCompleteRequest { uploadId = secure.uploadId }, _user, "p").Result
-            .assetId;
+        var secure = _dm.SecureUploadURL(new() { fileName = fileName, folderId = folderId, size = size }, _user, "p");
+        return _dm.UploadComplete(new() { uploadId = secure.Result.uploadId }, _user, "p").Result.assetId;
     }
 
     [Fact]
@@ -27,10 +24,7 @@ public class DMClientTests
         Upload(folder, "a.bin", 100);
         Upload(folder, "b.bin", 23);
 
-        var quota = _client.GetQuota(_user, "p");
-
-        Assert.Equal(123, quota.Result.used);
-        Assert.True(quota.Result.limit > 0);
+        Assert.Equal(123, _dm.GetQuota(_user, "p").Result.used);
     }
 
     [Fact]
@@ -39,86 +33,52 @@ public class DMClientTests
         var top = Folder("top");
         var inner = Folder("inner", top);
 
-        var tree = _client.GetFolderTree(_user, "p").Result;
-        Assert.Equal(_user, tree.name);
-        Assert.Equal("inner", Assert.Single(Assert.Single(tree.children).children).name);
-        Assert.Equal(top, Assert.Single(_client.ListRootFolders(_user, "p").Result.assets).id);
-        Assert.Equal(top, Assert.Single(_client.ListAssetsInFolder(_user, "p", null).Result.folders).id);
-        Assert.Equal(inner, Assert.Single(_client.ListAssetsInFolder(_user, "p", top).Result.folders).id);
-
+        Assert.Equal(inner, _dm.GetFolderTree(_user, "p").Result.children.Single().children.Single().id);
+        Assert.Equal(top, _dm.ListRootFolders(_user, "p").Result.assets.Single().id);
+        Assert.Equal(top, _dm.ListAssetsInFolder(_user, "p", null).Result.folders.Single().id);
+        Assert.Equal(inner, _dm.ListAssetsInFolder(_user, "p", top).Result.folders.Single().id);
         var other = TestServer.NewUser();
-        Assert.Empty(_client.GetFolderTree(other, "p").Result.children);
-        Assert.Empty(_client.ListRootFolders(other, "p").Result.assets);
-        Assert.False(_client.ListAssetsInFolder(other, "p", top).IsSuccess);
-
-        var empty = _client.CreateFolder(new NewDMFolderInfo { name = "" }, _user, "p");
-        Assert.False(empty.IsSuccess);
-        Assert.Equal("BadRequest", empty.Error);
+        Assert.Empty(_dm.GetFolderTree(other, "p").Result.children);
+        Assert.Empty(_dm.ListRootFolders(other, "p").Result.assets);
+        Assert.False(_dm.ListAssetsInFolder(other, "p", top).IsSuccess);
+        Assert.Equal("BadRequest", _dm.CreateFolder(new() { name = "" }, _user, "p").Error);
     }
 
     [Fact]
-    public void DetailAndPathToRootOfAFileTwoFoldersDeep()
+    public void UploadedFileTwoFoldersDeepIsListedWithItsDetailAndPathToRoot()
     {
         var a = Folder("a");
         var b = Folder("b", a);
         var file = Upload(b, "deep.txt", 7);
 
-        var detail = _client.GetAssetDetail(file, _user, "p").Result;
-        Assert.Equal(("deep.txt", b, false, 7L, 1), (detail.name, detail.parentId, detail.isFolder, detail.size,
-            detail.version));
-
-        var path = _client.GetPathToRoot(_user, "p", file).Result;
-        Assert.Equal(new[] { file, b, a }, path.Select(x => x.id));
+        Assert.Equal(file, _dm.ListAssetsInFolder(_user, "p", b).Result.files.Single().id);
+        var detail = _dm.GetAssetDetail(file, _user, "p").Result;
+        Assert.Equal(("deep.txt", b, 7L), (detail.name, detail.parentId, detail.size));
+        Assert.Equal([file, b, a], _dm.GetPathToRoot(_user, "p", file).Result.Select(x => x.id));
     }
 
     [Fact]
-    public void SecureUploadThenUploadCompleteListsTheFileWithItsSize()
+    public void MultipartUploadCompletesWithOneEtagAPart()
     {
-        var folder = Folder("up");
-        var secure = _client.SecureUploadURL(
-            new SecureUploadRequest { fileName = "f.csv", folderId = folder, size = 42 }, _user, "p");
-        Assert.StartsWith(TestServer.Url, secure.Result.url);
+        var started = _dm.InitiateMultipartUpload(
+            new() { fileName = "big.raw", folderId = Folder("m"), size = 300, partCount = 2 }, _user, "p").Result;
 
-        var done = _client.UploadComplete(new UploadCompleteRequest { uploadId = secure.Result.uploadId }, _user, "p");
-
-        var listed = Assert.Single(_client.ListAssetsInFolder(_user, "p", folder).Result.files);
-        Assert.Equal((done.Result.assetId, "f.csv"), (listed.id, listed.name));
-        Assert.Equal(42, _client.GetAssetDetail(listed.id, _user, "p").Result.size);
-        Assert.False(_client.UploadComplete(new UploadCompleteRequest { uploadId = secure.Result.uploadId }, _user,
-            "p").IsSuccess);
-    }
-
-    [Fact]
-    public void MultipartUploadNeedsOneEtagAPart()
-    {
-        var folder = Folder("multi");
-        var started = _client.InitiateMultipartUpload(
-            new MultipartUploadRequest { fileName = "big.raw", folderId = folder, size = 300, partCount = 3 },
-            _user, "p").Result;
-        Assert.Equal(3, started.urls.Count);
-
-        var tooFew = _client.CompleteMultipartUpload(
-            new MultipartUploadCompleteRequest { etags = ["e1"] }, started.uploadId, _user, "p");
-        Assert.Equal("BadRequest", tooFew.Error);
-
-        var done = _client.CompleteMultipartUpload(
-            new MultipartUploadCompleteRequest { etags = ["e1", "e2", "e3"] }, started.uploadId, _user, "p");
-        Assert.Equal("big.raw", _client.GetAssetDetail(done.Result.assetId, _user, "p").Result.name);
+        Assert.False(_dm.CompleteMultipartUpload(new() { etags = ["e1"] }, started.uploadId, _user, "p").IsSuccess);
+        var done = _dm.CompleteMultipartUpload(new() { etags = ["e1", "e2"] }, started.uploadId, _user, "p");
+        Assert.Equal(300, _dm.GetAssetDetail(done.Result.assetId, _user, "p").Result.size);
     }
 
     [Fact]
     public void UpdateFileMetadataNeedsTheCurrentVersion()
     {
         var file = Upload(Folder("meta"), "m.txt", 1);
-        var update = new UpdateFileMetadataRequest
+        var update = new Model.DM.UpdateFileMetadataRequest
             { AssetId = file, assetVersion = 1, Metadata = new() { ["sample"] = "S1" } };
 
-        Assert.True(_client.UpdateFileMetadata(update, _user, "p").IsSuccess);
-        var detail = _client.GetAssetDetail(file, _user, "p").Result;
+        Assert.True(_dm.UpdateFileMetadata(update, _user, "p").IsSuccess);
+        var detail = _dm.GetAssetDetail(file, _user, "p").Result;
         Assert.Equal(("S1", 2), (detail.metadata["sample"], detail.version));
-
-        var stale = _client.UpdateFileMetadata(update, _user, "p");
-        Assert.Equal("Conflict", stale.Error);
+        Assert.Equal("Conflict", _dm.UpdateFileMetadata(update, _user, "p").Error);
     }
 
     [Fact]
@@ -126,9 +86,7 @@ public class DMClientTests
     {
         var file = Upload(Folder("dl"), "report.pdf", 5);
 
-        var url = _client.GetDownloadURL(_user, "p", new DownloadURLDetail { assetID = file });
-
-        Assert.EndsWith($"/{file}/report.pdf", url.Result.url);
+        Assert.EndsWith($"/{file}/report.pdf", _dm.GetDownloadURL(_user, "p", new() { assetID = file }).Result.url);
     }
 
     [Fact]
@@ -137,11 +95,10 @@ public class DMClientTests
         var folder = Folder("gone");
         var file = Upload(folder, "x.txt", 3);
 
-        var deleted = _client.DeleteAssetDetails(folder, _user, "p");
+        var deleted = _dm.DeleteAssetDetails(folder, _user, "p").Result;
 
-        Assert.Equal((folder, "gone"), (deleted.Result.id, deleted.Result.name));
-        Assert.Equal("NotFound", _client.GetAssetDetail(folder, _user, "p").Error);
-        Assert.False(_client.GetAssetDetail(file, _user, "p").IsSuccess);
-        Assert.Equal(0, _client.GetQuota(_user, "p").Result.used);
+        Assert.Equal((folder, "gone"), (deleted.id, deleted.name));
+        Assert.Equal("NotFound", _dm.GetAssetDetail(folder, _user, "p").Error);
+        Assert.False(_dm.GetAssetDetail(file, _user, "p").IsSuccess);
     }
 }

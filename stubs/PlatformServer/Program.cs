@@ -7,16 +7,21 @@ namespace Brimerel.PlatformServer
 {
     public static class PlatformServerApp
     {
-        /// <summary>The app with every route mapped; its requests are served one at a time.</summary>
+        /// <summary>The app with every route mapped; its requests are served one at a time, and each remembers
+        /// the username that came with its principal id.</summary>
         public static WebApplication Build(string[] args)
         {
             var app = WebApplication.CreateSlimBuilder(args).Build();
             var gate = new SemaphoreSlim(1);
+            var principals = new Dictionary<string, string>();
             app.Use(async (context, next) =>
             {
                 await gate.WaitAsync();
                 try
                 {
+                    var headers = context.Request.Headers;
+                    if (headers.ContainsKey("Sprox-Principal-Id"))
+                        principals[headers["Sprox-Principal-Id"]] = headers["Sprox-Username"];
                     await next();
                 }
                 finally
@@ -25,6 +30,7 @@ namespace Brimerel.PlatformServer
                 }
             });
             DataManager.Map(app);
+            Instruments.Map(app, principals);
             return app;
         }
     }
