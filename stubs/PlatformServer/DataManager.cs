@@ -28,9 +28,10 @@ public static class DataManager
         bool IsFolder(HttpRequest r, string id) =>
             id is null || Mine(r).TryGetValue(id, out var a) && a.isFolder;
 
-        List<AssetIdAndName> Inside(HttpRequest r, string id, bool folders) => Mine(r).Values
-            .Where(a => a.parentId == id && a.isFolder == folders)
-            .Select(a => new AssetIdAndName { id = a.id, name = a.name }).ToList();
+        AssetIdAndName Short(AssetDetailInfo a) => new() { id = a.id, name = a.name };
+
+        List<AssetIdAndName> Inside(HttpRequest r, string id, bool folders) =>
+            Mine(r).Values.Where(a => a.parentId == id && a.isFolder == folders).Select(Short).ToList();
 
         FolderAssetTree Tree(HttpRequest r, string id, string name) => new()
         {
@@ -90,7 +91,7 @@ public static class DataManager
             if (!mine.ContainsKey(id)) return Results.NotFound();
             var path = new List<AssetIdAndName>();
             for (var at = id; at is not null; at = mine[at].parentId)
-                path.Add(new AssetIdAndName { id = at, name = mine[at].name });
+                path.Add(Short(mine[at]));
             return Results.Ok(path);
         });
         dm.MapPost("external/v2/assetservice/assets/createFolder", (HttpRequest r, NewDMFolderInfo f) =>
@@ -110,7 +111,7 @@ public static class DataManager
         {
             if (!Mine(r).TryGetValue(id, out var a)) return Results.NotFound();
             Remove(Mine(r), id);
-            return Results.Ok(new AssetIdAndName { id = a.id, name = a.name });
+            return Results.Ok(Short(a));
         });
 
         var files = dm.MapGroup("external/v1/fileservice/");
