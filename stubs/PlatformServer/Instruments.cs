@@ -17,6 +17,9 @@ public static class Instruments
 
         bool TokenMatches(int deviceId, string token) => all.TryGetValue(deviceId, out var i) && i.Token == token;
 
+        bool IsLinked(int deviceId, string username) =>
+            all.TryGetValue(deviceId, out var i) && i.Users.ContainsKey(username);
+
         IResult Reset(int deviceId) =>
             all.Remove(deviceId) ? Results.Ok(Message(deviceId, "Instrument reset")) : Results.NotFound();
 
@@ -37,7 +40,7 @@ public static class Instruments
             ? Results.Ok(new VerifyInstrumentTokenResult { deviceId = d.deviceId, name = all[d.deviceId].Info.name })
             : Results.Unauthorized());
         system.MapPost("authenticateuser", (UserNameInstrumentToken d) =>
-            TokenMatches(d.deviceId, d.token) && all[d.deviceId].Users.ContainsKey(d.username)
+            TokenMatches(d.deviceId, d.token) && IsLinked(d.deviceId, d.username)
                 ? Results.Ok(Message(d.deviceId, $"{d.username} authenticated"))
                 : Results.Unauthorized());
         system.MapPost("updateinstrumentname", (UpdateInstrumentName d) =>
@@ -48,8 +51,7 @@ public static class Instruments
             return Results.Ok(Message(d.deviceId, $"Instrument renamed to {d.name}"));
         });
         system.MapPost("resetinstrument", (ResetInstrumentRequestInfo d) => Reset(d.deviceId));
-        system.MapPost("verifyuser", (VerifyUserRequestInfo d) =>
-            all.TryGetValue(d.deviceId, out var i) && i.Users.ContainsKey(d.username)
+        system.MapPost("verifyuser", (VerifyUserRequestInfo d) => IsLinked(d.deviceId, d.username)
                 ? Results.Ok(Message(d.deviceId, $"{d.username} is a user")) : Results.NotFound());
         system.MapPost("registeruser", (UserRegistrationRequest d) =>
         {
