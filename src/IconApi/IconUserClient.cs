@@ -46,7 +46,7 @@ public class IconUserClient : ApiClientBaseClass, IIconUserClient
         // The path logged is BaseUri plus the method name, not the actual endpoint segment, so the
         // log reads ".../DisconnectInstrument" rather than ".../resetinstrument".
         HelperFunction.LogIfNotSuccess(_appLogger, ret, userName,
-            $"{BaseUri}" + nameof(DisconnectInstrument), APIServiceName);
+            BaseUri + nameof(DisconnectInstrument), APIServiceName);
         return ret;
     }
 
@@ -61,7 +61,7 @@ public class IconUserClient : ApiClientBaseClass, IIconUserClient
             $"?type={type}",
             HelperFunction.GetHeaderValues(userName, principalId));
         HelperFunction.LogIfNotSuccess(_appLogger, ret, userName,
-            $"{BaseUri}" + nameof(GetInstrumentsByType), APIServiceName);
+            BaseUri + nameof(GetInstrumentsByType), APIServiceName);
         return ret;
     }
 
@@ -74,7 +74,7 @@ public class IconUserClient : ApiClientBaseClass, IIconUserClient
         var ret = SendGetRequest<List<IconDeviceUserRole>>($"{deviceId}/users",
             HelperFunction.GetHeaderValues(userName, userPrincipalId));
         HelperFunction.LogIfNotSuccess(_appLogger, ret, userName,
-            $"{BaseUri}" + nameof(GetUserListForAnInstrument), APIServiceName);
+            BaseUri + nameof(GetUserListForAnInstrument), APIServiceName);
         return ret;
     }
 }
