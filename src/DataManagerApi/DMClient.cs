@@ -44,13 +44,13 @@ public interface IDMClient
 /// </summary>
 public class DMClient : ApiClientBaseClass, IDMClient
 {
-    #region Construtor
+    #region Constructor
 
     public DMClient(string baseUri, string serviceId) : base(baseUri + "/dhap/", serviceId, null)
     {
     }
 
-    #endregion Construtor
+    #endregion Constructor
 
     #region DMClient Service API
 
