@@ -26,7 +26,7 @@ public class IconUserClient : ApiClientBaseClass, IIconUserClient
     private const string APIServiceName = "ICONSystem";
     private readonly ISimplePlatformLogger _appLogger;
     /// <summary>
-    /// The public constant is not referenced in this file.
+    /// The instrument type of mass spectrometers, a value for GetInstrumentsByType's type.
     /// </summary>
     public const string MASS_SPEC_INSTTYPE = "MASS_SPEC";
 
