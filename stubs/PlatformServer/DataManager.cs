@@ -28,10 +28,10 @@ public static class DataManager
         bool IsFolder(HttpRequest r, string id) =>
             id is null || Mine(r).TryGetValue(id, out var a) && a.isFolder;
 
-        AssetIdAndName Short(AssetDetailInfo a) => new() { id = a.id, name = a.name };
+        AssetIdAndName IdAndName(AssetDetailInfo a) => new() { id = a.id, name = a.name };
 
         List<AssetIdAndName> Inside(HttpRequest r, string id, bool folders) =>
-            Mine(r).Values.Where(a => a.parentId == id && a.isFolder == folders).Select(Short).ToList();
+            Mine(r).Values.Where(a => a.parentId == id && a.isFolder == folders).Select(IdAndName).ToList();
 
         FolderAssetTree Tree(HttpRequest r, string id, string name) => new()
         {
@@ -91,7 +91,7 @@ public static class DataManager
             if (!mine.ContainsKey(id)) return Results.NotFound();
             var path = new List<AssetIdAndName>();
             for (var at = id; at is not null; at = mine[at].parentId)
-                path.Add(Short(mine[at]));
+                path.Add(IdAndName(mine[at]));
             return Results.Ok(path);
         });
         dm.MapPost("external/v2/assetservice/assets/createFolder", (HttpRequest r, NewDMFolderInfo f) =>
@@ -111,7 +111,7 @@ public static class DataManager
         {
             if (!Mine(r).TryGetValue(id, out var a)) return Results.NotFound();
             Remove(Mine(r), id);
-            return Results.Ok(Short(a));
+            return Results.Ok(IdAndName(a));
         });
 
         var files = dm.MapGroup("external/v1/fileservice/");
