@@ -17,12 +17,11 @@ public static class DataManager
         var uploads = new Dictionary<string, Upload>();
         var next = 0;
 
-        string User(HttpRequest r) => r.Headers["Sprox-Username"].ToString();
-
         Dictionary<string, AssetDetailInfo> Mine(HttpRequest r)
         {
-            users.TryAdd(User(r), new());
-            return users[User(r)];
+            var user = PlatformServerApp.User(r);
+            users.TryAdd(user, new());
+            return users[user];
         }
 
         bool IsFolder(HttpRequest r, string id) =>
@@ -77,7 +76,7 @@ public static class DataManager
         var dm = app.MapGroup("/dhap/dmsvc/api/");
         dm.MapGet("quota/v2/usage",
             (HttpRequest r) => new QuotaUsage { used = Mine(r).Values.Sum(a => a.size), limit = Allowance });
-        dm.MapGet("externaljs/v1/assets/getFolderTree", (HttpRequest r) => Tree(r, null, User(r)));
+        dm.MapGet("externaljs/v1/assets/getFolderTree", (HttpRequest r) => Tree(r, null, PlatformServerApp.User(r)));
         dm.MapGet("externaljs/v1/assets/list/{folderId?}", (HttpRequest r, string folderId) =>
             IsFolder(r, folderId)
                 ? Results.Ok(new FileFolderAssetTree

@@ -24,7 +24,7 @@ public static class Instruments
             all.Remove(deviceId) ? Results.Ok(Message(deviceId, "Instrument reset")) : Results.NotFound();
 
         IEnumerable<Instrument> Linked(HttpRequest r, string type) => all.Values.Where(i =>
-            i.Users.ContainsKey(r.Headers["Sprox-Username"].ToString()) && (type == "all" || i.Info.type == type));
+            i.Users.ContainsKey(PlatformServerApp.User(r)) && (type == "all" || i.Info.type == type));
 
         var system = app.MapGroup("/ic/icsvc/api/system/v1/instruments/");
         system.MapPost("registerinstrument", (RegisterInstrument d) =>

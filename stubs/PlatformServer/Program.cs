@@ -21,7 +21,7 @@ namespace Brimerel.PlatformServer
                 {
                     var headers = context.Request.Headers;
                     if (headers.ContainsKey("Sprox-Principal-Id"))
-                        principals[headers["Sprox-Principal-Id"]] = headers["Sprox-Username"];
+                        principals[headers["Sprox-Principal-Id"]] = User(context.Request);
                     await next();
                 }
                 finally
@@ -33,5 +33,8 @@ namespace Brimerel.PlatformServer
             Instruments.Map(app, principals);
             return app;
         }
+
+        /// <summary>The acting user, named by the Sprox-Username header.</summary>
+        public static string User(HttpRequest r) => r.Headers["Sprox-Username"].ToString();
     }
 }
